@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace SDR
 {
-    class Agc
+    public class Agc
     {
         const double maxGain = 1000000.0;                // Limits the max in signal amplitude
         const double targetLevel = 0.1;                    // Out signal amplitude max
