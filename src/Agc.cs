@@ -45,13 +45,11 @@ namespace SDR
         // AGC processing function                                                                                  
         public void ApplyAgc(double[] real, double[] imag)
         {
-            // Always processes exactly 1024 samples, so both arrays must hold at least that many.
-            for (int i = 0; i < 1024; i++)
+            for (int i = 0; i < real.Length; i++)
             {
                 // Max find real and imag.
-                if (real[i] > max) max = real[i];
-                // Only positive values are tracked, so negative peaks do not count toward max.
-                if (imag[i] > max) max = imag[i];
+                if (Math.Abs(real[i]) > max) max = Math.Abs(real[i]);
+                if (Math.Abs(imag[i]) > max) max = Math.Abs(imag[i]);
                 // Signal amplitude estimation.
                 if (++sampleCount >= sampleMaxCount)
                 {

@@ -33,6 +33,17 @@ public class AgcTests
         Assert.Equal(0.1, Apply(agc, 1.0)[1023], 12);
     }
 
+    [Theory]
+    [InlineData(-0.5, 1024, 1024, -0.1)]  // negative peaks count
+    [InlineData(0.01, 2048, 1024, 0.1)]   // a longer block is scaled to its end
+    [InlineData(0.01, 512, 256, 0.1)]     // a shorter block is not overrun
+    public void ApplyAgcTakesAbsolutePeakOverWholeBlock(double value, int length, int sampleMaxCount, double expected)
+    {
+        var agc = new Agc();
+        agc.SetParam(sampleMaxCount, 1);
+        Assert.Equal(expected, Apply(agc, value, length)[length - 1], 12);
+    }
+
     [Fact]
     public void SmallPeakPinsGainAtMaxGain()
     {
